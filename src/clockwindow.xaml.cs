@@ -26,7 +26,7 @@ namespace AthanSip
         private System.Windows.Forms.NotifyIcon m_notifyIcon = null;
         private bool m_autoDialTipShown = false;
         private string m_autoDialTooltipStr;
-        private SettingsWindow2 m_SettingsWnd = null;
+        private SettingsWindow m_SettingsWnd = null;
         private CAbtoPhone m_AbtoPhone = null;
         private bool mbShutdownStarted = false;
         private bool mbPhoneInitialized = false;
@@ -41,6 +41,11 @@ namespace AthanSip
         public ClockWindow()
         {
             SplashWindow splash = new SplashWindow();
+            // The splash is modal, so the timer that closes it starts before it is shown.
+            System.Windows.Threading.DispatcherTimer hideSplashTimer = new System.Windows.Threading.DispatcherTimer();
+            hideSplashTimer.Interval = TimeSpan.FromSeconds(2);
+            hideSplashTimer.Tick += hideSplashTimer_Tick;
+            hideSplashTimer.Start();
             splash.ShowDialog();
             InitializeComponent();
         }
@@ -103,14 +108,14 @@ namespace AthanSip
             System.Globalization.CultureInfo culture = App.Current.LSettings.Settings.SelCulture;
             if (App.Current.LSettings.Settings.arabicInterface)
             {
-                string monthName = LocalSettings.PredefinedTimersData.getMonthName(t.Month, true);
+                string monthName = LocalSettings.PredefinedTimersData.getMonthName(t.Month, true, false);
                 // In Arabic mode the year comes before the month name. Otherwise the month name
                 // comes first.
                 currentDate.Text = t.ToString("yyyy ", culture) + monthName;
             }
             else
             {
-                string monthName2 = LocalSettings.PredefinedTimersData.getMonthName(t.Month, false);
+                string monthName2 = LocalSettings.PredefinedTimersData.getMonthName(t.Month, false, false);
                 currentDate.Text = monthName2 + t.ToString(" yyyy", culture);
             }
             currentDay.Text = t.ToString("dddd", culture).ToUpper();
@@ -207,7 +212,7 @@ namespace AthanSip
 
         private void MenuItem_Settings_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            m_SettingsWnd = new SettingsWindow2(mIsPaddleProMode);
+            m_SettingsWnd = new SettingsWindow(mIsPaddleProMode);
             m_SettingsWnd.Owner = this;
             bool? dialogResult = m_SettingsWnd.ShowDialog();
             // A closed or cancelled dialog applies nothing. Only a true result saves and reapplies
@@ -258,6 +263,21 @@ namespace AthanSip
             phoneCfg.RegPass = sipaccess.Pass;
             phoneCfg.RegAuthId = sipaccess.AuthId;
             phoneCfg.CallerId = sipaccess.DisplName;
+        }
+        private void InitializePhone()
+        {
+            m_AbtoPhone.OnInitialized += AbtoPhone_OnInitialized;
+            m_AbtoPhone.OnRegistered += AbtoPhone_OnRegistered;
+            m_AbtoPhone.OnPhoneNotify += AbtoPhone_OnPhoneNotify;
+            m_AbtoPhone.OnLineSwiched += AbtoPhone_OnLineSwiched;
+            m_AbtoPhone.OnPlayFinished2 += m_AbtoPhone_OnPlayFinished2;
+            m_AbtoPhone.OnEstablishedConnection += AbtoPhone_OnEstablishedConnection;
+            m_AbtoPhone.OnClearedCall += AbtoPhone_OnClearedCall;
+            m_AbtoPhone.OnClearedConnection += AbtoPhone_OnClearedConnection;
+            SetSipAccessData(m_AbtoPhone.Config);
+            m_AbtoPhone.Config.ActivePlaybackDevice = App.Current.LSettings.Settings.playbackDevice;
+            m_AbtoPhone.Initialize();
+            mbPhoneInitialized = true;
         }
         private void ApplyNewPhoneSettings()
         {
@@ -576,7 +596,7 @@ namespace AthanSip
 
         private void displWindow(bool bDisplay)
         {
-            Visibility = bDisplay ? Visibility.Visible : Visibility.Hidden;
+            Visibility = bDisplay ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden;
             ShowInTaskbar = bDisplay;
             m_notifyIcon.Visible = !bDisplay;
             int state = GetWindowLong(m_WindowHandle, GWL_EXSTYLE);
@@ -630,6 +650,7 @@ namespace AthanSip
 
         private void hideSplashTimer_Tick(object sender, EventArgs e)
         {
+            ((System.Windows.Threading.DispatcherTimer)sender).Stop();
             App.Current.HideSplashScreen();
         }
 

@@ -15,9 +15,27 @@ namespace AthanSip
     /// </summary>
     public partial class SettingsWindow : Window
     {
-		public SettingsWindow()
+        private bool mIsProMode;
+        private string mPlayingFile;
+
+		public SettingsWindow(bool isProMode)
         {
+            mIsProMode = isProMode;
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// True while a voice message preview plays on LocalSettings.VoiceMsgPlayLine.
+        /// </summary>
+        public bool isAudioFile_PlayStarted()
+        {
+            return mPlayingFile != null;
+        }
+
+        public void AudioFile_PlayFinished()
+        {
+            LocalSettings.VoiceFilesData.deleteTmpFile(ref mPlayingFile);
+            mPlayingFile = null;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
