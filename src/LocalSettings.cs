@@ -245,10 +245,9 @@ namespace AthanSip
                 }
                 get
                 {
-                    // This reads only the minutes component of the span, so an offset of 60 or
-                    // more minutes does not round-trip. Example: 90 minutes stores as 1h30m and
-                    // reads back as 30.
-                    return mDeltaVal.Minutes;
+                    // The whole offset in minutes, so 90 minutes (stored as 1h30m) reads back as
+                    // 90.
+                    return mDeltaVal.TotalMinutes;
                 }
 
             }
@@ -967,8 +966,8 @@ namespace AthanSip
 
             /// <summary>
             /// A match on a name held by a different item counts as a duplicate, so an item being
-            /// edited does not clash with itself. The names of the first five predefined timers
-            /// also count as taken; "Isha" (index 5) is not checked.
+            /// edited does not clash with itself. The names of the six predefined timers, Fajr to
+            /// Isha, also count as taken.
             /// </summary>
             public bool Contains(UserTimerItem t)
             {
@@ -979,7 +978,7 @@ namespace AthanSip
                         return true;
                 }
 
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < 6; i++)
                 {
                     if (t.name == PredefinedTimerItem.getTimerName(i))
                         return true;
@@ -2697,14 +2696,14 @@ namespace AthanSip
         //-------------------------------------------------------------------
         public bool Load()
         {
-            // A missing file returns false before anything is loaded, including the built-in
-            // messages.
+            // Built-in messages must be loaded before the file, because voice file and group
+            // entries look up their resource link by path in this list while loading. They are
+            // loaded even when the file is missing, as on a first start.
+            m_voiceFilesData.LoadFromResources();
+
+            // A missing file returns false after the built-in messages, with the defaults kept.
             if (!File.Exists(settingsXmlFile()))
                 return false;   // app settings file does not exists
-
-            // Built-in messages must be loaded before the file, because voice file and group
-            // entries look up their resource link by path in this list while loading.
-            m_voiceFilesData.LoadFromResources();
 
             try
             {

@@ -31,10 +31,10 @@ namespace AthanSip.Tests
             LocalSettings.PredefinedTimersData pt = new LocalSettings.PredefinedTimersData();
             pt.country = "Egypt"; pt.calcCity = "Cairo"; pt.lat = 30.04; pt.lng = 31.24; pt.timezone = 2; pt.method = 5;
             pt.asrMethod = 1; pt.hijriAddjustDays = -1; pt.manualTZ = true; pt.fajrDegrees1 = 185;
-            pt.GetCollection()[2].deltaT = 3;
+            pt.GetCollection()[2].deltaT = 90;
             LocalSettings.PredefinedTimersData pt2 = RoundTrip(pt, new LocalSettings.PredefinedTimersData());
             Assert.Equal("Egypt|Cairo|30.04|31.24|2|5|1|-1|True|185", string.Join("|", pt2.country, pt2.calcCity, pt2.lat, pt2.lng, pt2.timezone, pt2.method, pt2.asrMethod, pt2.hijriAddjustDays, pt2.manualTZ, pt2.fajrDegrees1));
-            Assert.Equal(new TimeSpan(12, 23, 0), pt2.GetTime("Dhuhr"));
+            Assert.Equal(new TimeSpan(13, 50, 0), pt2.GetTime("Dhuhr"));
 
             LocalSettings.UserTimersData ut = new LocalSettings.UserTimersData();
             LocalSettings.UserTimerItem u = new LocalSettings.UserTimerItem { name = "10Fajr", deltaMinutes = 10 };
