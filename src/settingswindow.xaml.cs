@@ -208,9 +208,15 @@ namespace AthanSip
         {
             if (new modalCustomLocationWnd(this, mPredefTimers).ShowDialog() == true)
             {
-                // The city applies again for what is no longer set by hand.
-                comboCity_SelectionChanged(null, null);
-                recalculate();
+                // The city applies again (and recalculates) for what is no longer set by hand.
+                if (comboCity.SelectedItem != null)
+                {
+                    comboCity_SelectionChanged(null, null);
+                }
+                else
+                {
+                    recalculate();
+                }
             }
         }
 
