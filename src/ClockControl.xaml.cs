@@ -25,7 +25,6 @@ namespace AthanSip
         {
             mWnd = wnd;
             displayTimers();
-            displayNight();
             mTimer = new DispatcherTimer();
             mTimer.Interval = TimeSpan.FromSeconds(1);
             mTimer.Tick += timer_Tick;
@@ -39,10 +38,12 @@ namespace AthanSip
             hourHand.RenderTransform = new RotateTransform((t.Hour % 12) * 30 + t.Minute * 0.5, Center, Center);
             minuteHand.RenderTransform = new RotateTransform(t.Minute * 6, Center, Center);
             secondHand.RenderTransform = new RotateTransform(t.Second * 6, Center, Center);
-            // Scheduled calls start from HandleClockTick, so it runs once for each minute only.
+            // Scheduled calls start from HandleClockTick, so it runs once for each minute only;
+            // the noon/midnight label is refreshed with it.
             if (t.Minute != mLastMinute)
             {
                 mLastMinute = t.Minute;
+                displayNight();
                 mWnd.HandleClockTick(t);
             }
         }

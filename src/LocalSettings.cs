@@ -242,6 +242,7 @@ namespace AthanSip
                 {
                     // Fractions of a minute are cut off by the int cast, so 2.9 becomes 2 minutes.
                     mDeltaVal = new TimeSpan(0, (int)value, 0);
+                    NotifyPropertyChanged("displStr");
                 }
                 get
                 {
@@ -736,10 +737,11 @@ namespace AthanSip
                             TimeSpan t = new TimeSpan(daylightDeltaHours, 0, 0);
                             foreach (PredefinedTimerItem tl in GetCollection())
                             {
-                                // The shift is added on top of the freshly assigned times, so
+                                // The shift is added to the freshly assigned base times, so
                                 // Calculate must run only once per assignment; calling the shift
-                                // step twice would add the hours twice.
-                                tl.dt += t;
+                                // step twice would add the hours twice. dt reads the offset too,
+                                // which is taken back out so that only the hours are added.
+                                tl.dt += t - TimeSpan.FromMinutes(tl.deltaT);
                             }
                         }
                     }
@@ -1769,7 +1771,7 @@ namespace AthanSip
 
             /// <summary>
             /// An item is blocked for the day when any dial context made from it has been skipped.
-            /// The global context list is checked, not this item's own skipMe flag.
+            /// A context made from an item with skipMe set starts skipped.
             /// </summary>
             public bool canDialToday(DayOfWeek dayNow)
             {
@@ -1805,7 +1807,7 @@ namespace AthanSip
             private string mDnStr;
             //-------------------------------------------------------------------
             public string timer;
-            public string destNumber;
+            public string destNumber { get; set; }
             public string voiceFileToPlay;
             private VoiceFilesData groupToPlay;
             public TimeSpan dialTime;
@@ -1841,6 +1843,7 @@ namespace AthanSip
                 playDelaySeconds = t.playDelay;
 
                 mbNoDial = t.noDial;
+                mbSkipMe = t.skipMe;
 
                 groupToPlay = App.Current.LSettings.VoiceGroups.GetItemByName(t.voiceMsg);
                 // When voiceMsg names a group, the group is played and the single-file name is
@@ -2096,13 +2099,16 @@ namespace AthanSip
                                     : group.CalcTotalDuration();
             }
 
-            public bool Contains(AutoPagingItem t)
+            public bool Contains(AutoPagingItem t, int itemIndex = -1)
             {
+                int idx = 0;
                 foreach (AutoPagingItem item in m_msgsList)
                 {
                     // Two items are duplicates when destination, timer and no-dial flag all match,
-                    // whatever the message or days.
-                    if (t.destNumber == item.destNumber 
+                    // whatever the message or days. The item at itemIndex, the one being edited,
+                    // is left out.
+                    if (itemIndex != idx++
+                     && t.destNumber == item.destNumber 
                      && t.timer == item.timer 
                      && t.noDial == item.noDial 
                      && (!ReferenceEquals(t, item)))

@@ -185,7 +185,9 @@ namespace AthanSip
                 TimeSpan tmpTimeLeft = dtNextTimer - t;
                 string tmpTimeStr = dtNextTimer.ToString("h:mm tt", System.Globalization.CultureInfo.InvariantCulture);
                 nextTimerText.Text = String.Format("{0} '{1}'", tmpTimeStr, next.TimerStr);
-                m_notifyIcon.Text = String.Format("AthanSip is working. Next auto dial: {0}", nextTimerText.Text);
+                string tmpTrayText = String.Format("AthanSip is working. Next auto dial: {0}", nextTimerText.Text);
+                // The tray takes at most 63 characters; a long user timer name is cut there.
+                m_notifyIcon.Text = tmpTrayText.Length > 63 ? tmpTrayText.Substring(0, 63) : tmpTrayText;
                 // Whole minutes are truncated and then one is added, so the countdown rounds up.
                 // For example, 125.4 minutes left becomes 126, which is shown as 2 hours and 6
                 // minutes.
@@ -441,12 +443,14 @@ namespace AthanSip
 
         private void ConfigurePlayDelay(LocalSettings.DialContextItem t)
         {
-            // playDelay is in seconds. A value of 0 starts playback immediately.
-            if (App.Current.LSettings.Settings.playDelay != 0)
+            // playDelay is in seconds. An item's own delay comes first; the global one is for
+            // items without one. A value of 0 starts playback immediately.
+            int playDelay = t.playDelaySeconds != 0 ? t.playDelaySeconds : App.Current.LSettings.Settings.playDelay;
+            if (playDelay != 0)
             {
                 t.mDelayTimer = new System.Windows.Threading.DispatcherTimer();
                 t.mDelayTimer.Tick += new EventHandler(AbtoPhone_OnPlayDelayTimer_Tick);
-                t.mDelayTimer.Interval = new TimeSpan(0, 0, App.Current.LSettings.Settings.playDelay);
+                t.mDelayTimer.Interval = new TimeSpan(0, 0, playDelay);
                 t.mDelayTimer.Tag = t;
                 t.mDelayTimer.Start();
                 t.stateStr = "Delaying";

@@ -201,7 +201,7 @@ namespace AthanSip
             }
             t.playDelay = delaySec;
             t.skipMe = cbSkipMe.IsChecked.Value;
-            if (mPagings.Contains(t))
+            if (mPagings.Contains(t, selItemIdx))
             {
                 dialErrMsg.Text = "Item with same phone number and timer has alredy added";
                 return;

@@ -92,11 +92,12 @@ namespace AthanSip.Tests
         }
 
         [Fact]
-        public void DaylightSavingShiftsTimesByAnHourInsideThePeriodOnly()
+        public void DaylightSavingShiftsTimesByAnHourInsideThePeriodOnlyAndKeepsTheOffsetOnce()
         {
             int year = DateTime.Today.Year;
             LocalSettings.PredefinedTimersData pt = Riyadh(PrayTime.Egypt);
             pt.lat = 30.04; pt.lng = 31.24; pt.timezone = 2;
+            pt.GetCollection()[2].deltaT = 5;
             pt.parseDaylight("Egypt");
             Assert.Equal(1, pt.daylightDeltaHours);
             // Egypt: from the last Friday of April to the last Thursday of October.
@@ -114,7 +115,7 @@ namespace AthanSip.Tests
                 pt.Calculate(day);
                 noDst.Calculate(day);
                 double shift = (pt.GetTime("Dhuhr") - noDst.GetTime("Dhuhr")).TotalMinutes;
-                Assert.Equal(day.Month == 7 ? 60 : 0, shift);
+                Assert.Equal(day.Month == 7 ? 65 : 5, shift);
             }
 
             pt.parseDaylight("Atlantis");

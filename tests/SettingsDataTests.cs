@@ -48,6 +48,9 @@ namespace AthanSip.Tests
             Assert.True(pagings.Contains(new LocalSettings.AutoPagingItem { destNumber = "200", timer = "Asr", voiceMsg = "Madina" }));
             Assert.False(pagings.Contains(new LocalSettings.AutoPagingItem { destNumber = "200", timer = "Asr", noDial = true }));
             Assert.False(pagings.Contains(new LocalSettings.AutoPagingItem { destNumber = "201", timer = "Asr" }));
+            // An edit that keeps the number, timer and dial mode of the item it replaces.
+            Assert.False(pagings.Contains(new LocalSettings.AutoPagingItem { destNumber = "200", timer = "Asr", voiceMsg = "Madina" }, 3));
+            Assert.True(pagings.Contains(new LocalSettings.AutoPagingItem { destNumber = "200", timer = "Asr" }, 2));
 
             pagings.VoiceMsgRemoved("Makkah");
             Assert.Equal(new[] { "Madina|01", "Tone|02" }, pagings.GetCollection().Select(p => p.voiceMsg + "|" + p.numb));
