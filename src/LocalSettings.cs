@@ -1257,7 +1257,7 @@ namespace AthanSip
                 }
 
                 // .mp3 => convert to wav
-                if (item.path.Contains(".mp3"))
+                if (item.path.ToLowerInvariant().Contains(".mp3"))
                 {
                     string strFullPath =  item.path;
                     App.Current.LSettings.appendHomePath(ref strFullPath);
@@ -1301,8 +1301,8 @@ namespace AthanSip
                   Arguments = string.Format("--decode \"{0}\" \"{1}\"", tmpFileNameMp3, tmpFileNameWav)
                 };
 
-                Process process = Process.Start(processStartInfo);
-                process.WaitForExit();
+                using (Process process = Process.Start(processStartInfo))
+                    process.WaitForExit();
             }
 
             /// <summary>
@@ -2458,15 +2458,16 @@ namespace AthanSip
                 
                 autoStartPrevValue = autoStart;
 
-                RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-
-                if (autoStart)
+                using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
                 {
-                    string strPath = Assembly.GetExecutingAssembly().Location;
-                    rkApp.SetValue("AthanSip", strPath);
+                    if (autoStart)
+                    {
+                        string strPath = Assembly.GetExecutingAssembly().Location;
+                        rkApp.SetValue("AthanSip", strPath);
+                    }
+                    else
+                        rkApp.DeleteValue("AthanSip");
                 }
-                else
-                    rkApp.DeleteValue("AthanSip");
             }
 
             public CultureInfo SelCulture
@@ -2862,7 +2863,8 @@ namespace AthanSip
                     return false; //  country not supported
 
                 XmlDocument doc = new XmlDocument();
-                doc.Load(countryXmlStream);
+                using (countryXmlStream)
+                    doc.Load(countryXmlStream);
 
                 XmlNodeList cityNodes = doc.SelectSingleNode("/prayertimes/country").ChildNodes;
 

@@ -887,8 +887,9 @@ namespace AthanSip
             }
             String tmpMp3FileName;
             // MP3 files are converted into a temporary file, and that path is returned. Other
-            // files are returned as chosen. The check looks for ".mp3" anywhere in the path.
-            if (openFileDlg.FileName.Contains(".mp3"))
+            // files are returned as chosen. The check looks for ".mp3", in any case, anywhere in the
+            // path.
+            if (openFileDlg.FileName.ToLowerInvariant().Contains(".mp3"))
             {
                 tmpMp3FileName = System.IO.Path.GetTempFileName();
                 LocalSettings.VoiceFilesData.convertMp3(openFileDlg.FileName, tmpMp3FileName);
@@ -983,11 +984,12 @@ namespace AthanSip
             lblCallEstablished.Text = "Dialing... ";
             StartPhoneCall(mPhonePanelContext);
             // A connId of 0 means no call was started, for example before the phone is initialized
-            // or after an exception. The context is dropped, but the buttons below still switch to
-            // the hang-up state.
+            // or after an exception. The context is dropped and the panel stays in the dial state.
             if (mPhonePanelContext.connId == 0)
             {
                 mPhonePanelContext = null;
+                lblCallEstablished.Visibility = System.Windows.Visibility.Hidden;
+                return false;
             }
             buttonDial.Visibility = System.Windows.Visibility.Collapsed;
             buttonDialMenu.Visibility = System.Windows.Visibility.Hidden;
@@ -1065,8 +1067,9 @@ namespace AthanSip
                 // state has changed.
                 this.Dispatcher.BeginInvoke(new Action(displNextTimer));
             }
-            catch (Exception)
+            catch (Exception err)
             {
+                displayNotifyMsg(err.Message.ToString());
             }
         }
 

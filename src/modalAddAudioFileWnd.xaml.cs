@@ -126,7 +126,7 @@ namespace AthanSip
             int dur = 0;
             // MP3 files are converted to a temp file first and the duration is measured on that
             // copy, which is then deleted.
-            if (path.Contains(".mp3"))
+            if (path.ToLowerInvariant().Contains(".mp3"))
             {
                 string tmp_full_path = Path.GetTempFileName();
                 LocalSettings.VoiceFilesData.convertMp3(path, tmp_full_path);

@@ -104,7 +104,9 @@ namespace AthanSip
         {
             // Shift makes each step 10 seconds.
             if (Keyboard.Modifiers == ModifierKeys.Shift) delta *= 10;
-            Int16 sec = Convert.ToInt16(txtPlayDelaySeconds.Text);
+            // Text that does not parse as Int16 makes the click a no-op.
+            Int16 sec;
+            if (!Int16.TryParse(txtPlayDelaySeconds.Text, out sec)) return;
             sec += delta;
             // A step that would leave 0..30 is ignored rather than clamped, e.g. 25 plus a Shift
             // step stays 25.
@@ -188,7 +190,12 @@ namespace AthanSip
                 return;
             }
             // Out-of-range delays are clamped here: above 30 becomes 30, negative becomes 1.
-            Int16 delaySec = Convert.ToInt16(txtPlayDelaySeconds.Text);
+            Int16 delaySec;
+            if (!Int16.TryParse(txtPlayDelaySeconds.Text, out delaySec))
+            {
+                dialErrMsg.Text = "Play delay has to be a number of seconds";
+                return;
+            }
             if (delaySec > 30)
             {
                 delaySec = 30;

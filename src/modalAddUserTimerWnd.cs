@@ -143,6 +143,14 @@ namespace AthanSip
                 this.userTimerErrMsg.Text = "Timer with same name already exists.";
                 return;
             }
+            // The minutes are parsed before anything else on the item changes.
+            Int16 deltaMin;
+            if (!Int16.TryParse(txtDeltaMinutes.Text, out deltaMin))
+            {
+                t.name = oldName;
+                this.userTimerErrMsg.Text = "Minutes have to be a number in range [1...240].";
+                return;
+            }
 
             int baseTimerId = ((LocalSettings.PredefinedTimerItem)this.comboBaseAthanName.SelectedItem).id;
             t.setBaseTimer(baseTimerId);
@@ -153,7 +161,6 @@ namespace AthanSip
 
             // Same 1..240 bounds as the +/- buttons, applied to typed text, which the buttons
             // never check.
-            Int16 deltaMin = Convert.ToInt16(txtDeltaMinutes.Text);
             if (deltaMin > 240)
             {
                 deltaMin = 240;

@@ -91,15 +91,16 @@ namespace AthanSip
             if (predefTimers_ManualLocationCheckBox.IsChecked == true)
             {
                 // Accepts either a comma or a dot as the decimal separator, e.g. "51,5" becomes
-                // 51.5.
-                double lat = double.Parse(predefTimers_ManualLocationLat.Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
-                if ((lat < -90) || (lat > 90))
+                // 51.5. Text that is empty or not a number gets the range message too.
+                double lat, lng;
+                if (!double.TryParse(predefTimers_ManualLocationLat.Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat)
+                 || (lat < -90) || (lat > 90))
                 {
                     manualLocationErrMsg.Text = "Latitude value has to be in range [-90...90]";
                     return;
                 }
-                double lng = double.Parse(predefTimers_ManualLocationLng.Text.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
-                if ((lng < -180) || (lng > 180))
+                if (!double.TryParse(predefTimers_ManualLocationLng.Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lng)
+                 || (lng < -180) || (lng > 180))
                 {
                     manualLocationErrMsg.Text = "Longitude value has to be in range [-180...180]";
                     return;
@@ -115,10 +116,13 @@ namespace AthanSip
 
             if (predefTimers_ManualTZ.IsChecked == true)
             {
-                string tz = predefTimers_ManualTZCombo.SelectedValue.ToString();
-                double tzVal = double.Parse(tz.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
+                // With no item selected the text is empty, which fails to parse and gets the range
+                // message.
+                string tz = Convert.ToString(predefTimers_ManualTZCombo.SelectedValue);
+                double tzVal;
                 // The bound is inclusive, so -15 and 15 themselves pass.
-                if ((tzVal < -15) || (tzVal > 15))
+                if (!double.TryParse(tz.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out tzVal)
+                 || (tzVal < -15) || (tzVal > 15))
                 {
                     manualLocationErrMsg.Text = "Time zone value has to be in range [-15...15]";
                     return;

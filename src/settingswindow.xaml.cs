@@ -371,7 +371,7 @@ namespace AthanSip
                     doc.Load(reader);
                 }
                 // Expects a root element named prayer; any other root makes SelectSingleNode
-                // return null and the exception is swallowed below.
+                // return null and the exception is reported in the status box below.
                 XmlNodeList nodes = doc.SelectSingleNode("/prayer").ChildNodes;
                 int loaded = 0;
                 foreach (XmlNode xn in nodes)
