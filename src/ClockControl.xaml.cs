@@ -75,7 +75,8 @@ namespace AthanSip
             LocalSettings.PredefinedTimersData timers = App.Current.LSettings.PredefTimers;
             DateTime now = DateTime.Now;
             TimeSpan spanNow = new TimeSpan(now.Hour, now.Minute, 0);
-            bool night = spanNow >= timers.GetCollection()[4].dt || spanNow <= timers.GetCollection()[1].dt;
+            bool night = spanNow >= timers.GetCollection()[(int)LocalSettings.PredefinedTimersData.Timers.eMaghrib].dt
+                      || spanNow <= timers.GetCollection()[(int)LocalSettings.PredefinedTimersData.Timers.eSunrise].dt;
             bool arabic = App.Current.LSettings.Settings.arabicInterface;
             if (night)
             {

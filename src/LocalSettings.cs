@@ -772,11 +772,11 @@ namespace AthanSip
                      XmlNode node = doc.SelectSingleNode(formatter);
                      string start_day = "";
                      string start_month = "";
-                     string end_month = "";
+                     string start_idx = "";
 
                      string end_day = "";
-                     string start_month_end = "";
-                     string end_month_end = "";
+                     string end_idx = "";
+                     string end_month = "";
 
                      foreach (XmlNode dlNode in node.ChildNodes)
                      {
@@ -784,16 +784,16 @@ namespace AthanSip
                          {
                              case "start_day":           start_day = dlNode.InnerText;
                                                          break;
-                             case "start_end_month":     end_month = dlNode.InnerText;
+                             case "start_end_month":     start_idx = dlNode.InnerText;
                                                          break;
                              case "start_month_daylight":start_month = dlNode.InnerText;
                                                          break;
 
                              case "end_day":             end_day = dlNode.InnerText;
                                                          break;
-                             case "end_start_month":     start_month_end = dlNode.InnerText;
+                             case "end_start_month":     end_idx = dlNode.InnerText;
                                                          break;
-                             case "end_month_daylight":  end_month_end = dlNode.InnerText;
+                             case "end_month_daylight":  end_month = dlNode.InnerText;
                                                          break;
                          }
                      }
@@ -802,8 +802,8 @@ namespace AthanSip
                      // Countries found in the table always get a one-hour shift; the table
                      // provides only the dates.
                      daylightDeltaHours = 1;
-                     daylightStartPeriod = calcDaylightFormat(start_day, start_month, end_month);
-                     daylightEndPeriod   = calcDaylightFormat(end_day, end_month_end, start_month_end);
+                     daylightStartPeriod = calcDaylightFormat(start_day, start_month, start_idx);
+                     daylightEndPeriod   = calcDaylightFormat(end_day, end_month, end_idx);
                  }
                  catch (Exception)
                  {
@@ -2048,14 +2048,14 @@ namespace AthanSip
             {
                 // A MinValue duration means there is nothing to play, so the item cannot clash
                 // with anything.
-                TimeSpan fileBeginEnd = CalcPlayDuration(t, voiceFiles, voiceGroups);
-                if (fileBeginEnd == TimeSpan.MinValue)
+                TimeSpan fileDuration = CalcPlayDuration(t, voiceFiles, voiceGroups);
+                if (fileDuration == TimeSpan.MinValue)
                     return null; // no file(s) to play
 
                 TimeSpan fileBegin = t.dialTime;
                 // An item's playing window runs from its dial time to the dial time plus the total
                 // audio length plus the global play delay in seconds.
-                TimeSpan fileEnd = t.dialTime + fileBeginEnd + 
+                TimeSpan fileEnd = t.dialTime + fileDuration + 
                       new TimeSpan(0, 0, App.Current.LSettings.Settings.playDelay);
                 
                 int idx = 0;
@@ -2066,12 +2066,12 @@ namespace AthanSip
                     if (itemIndex == (idx++) || ((t.every & item.every) == 0))
                         continue;
 
-                    TimeSpan tempEnd = CalcPlayDuration(item, voiceFiles, voiceGroups);
-                    if (tempEnd == TimeSpan.MinValue)
+                    TimeSpan itemDuration = CalcPlayDuration(item, voiceFiles, voiceGroups);
+                    if (itemDuration == TimeSpan.MinValue)
                         continue; // no file to play
 
                     TimeSpan itemBegin = item.dialTime;
-                    TimeSpan chkEnd = tempEnd + item.dialTime + 
+                    TimeSpan chkEnd = itemDuration + item.dialTime + 
                                       new TimeSpan(0, 0, App.Current.LSettings.Settings.playDelay);
 
                     // This is set for every checked item, not only a clashing one, so after a null
@@ -2534,21 +2534,21 @@ namespace AthanSip
 
                 myNode.SetAttribute("name", name);
 
-                XmlElement nameNode = doc.CreateElement("latitude");
-                nameNode.InnerText = lat.ToString();
-                myNode.AppendChild(nameNode);
+                XmlElement valueNode = doc.CreateElement("latitude");
+                valueNode.InnerText = lat.ToString();
+                myNode.AppendChild(valueNode);
                 
-                nameNode = doc.CreateElement("longitude");
-                nameNode.InnerText = lng.ToString();
-                myNode.AppendChild(nameNode);
+                valueNode = doc.CreateElement("longitude");
+                valueNode.InnerText = lng.ToString();
+                myNode.AppendChild(valueNode);
 
-                nameNode = doc.CreateElement("timezone");
-                nameNode.InnerText = timezone.ToString();
-                myNode.AppendChild(nameNode);
+                valueNode = doc.CreateElement("timezone");
+                valueNode.InnerText = timezone.ToString();
+                myNode.AppendChild(valueNode);
 
-                nameNode = doc.CreateElement("daylight");
-                nameNode.InnerText = daylight.ToString();
-                myNode.AppendChild(nameNode);
+                valueNode = doc.CreateElement("daylight");
+                valueNode.InnerText = daylight.ToString();
+                myNode.AppendChild(valueNode);
                 return myNode;
             }
         }
@@ -2781,19 +2781,19 @@ namespace AthanSip
         }
 
         //------------------------------------------------------------------------------
-        static public TimeSpan CalcTimeToDial(string str, out AutoPagingItem.TimerType type,
+        static public TimeSpan CalcTimeToDial(string timerName, out AutoPagingItem.TimerType type,
                 PredefinedTimersData predefTimers,
                 UserTimersData userTimers)
         {
             TimeSpan dialTime = TimeSpan.MinValue;
             //----------------------------------------------
-            dialTime = predefTimers.GetTime(str);
+            dialTime = predefTimers.GetTime(timerName);
             if (dialTime != TimeSpan.MinValue)
             { 
                 type = AutoPagingItem.TimerType.ePredefined;
                 return dialTime;
             }
-            dialTime = userTimers.GetTime(str);
+            dialTime = userTimers.GetTime(timerName);
             if (dialTime != TimeSpan.MinValue)
             {
                 type = AutoPagingItem.TimerType.eUserDefined;
@@ -2805,8 +2805,8 @@ namespace AthanSip
                 type = AutoPagingItem.TimerType.eExactTime;
                 // Exact times must be in the fixed "hh:mmtt" form with no space and invariant
                 // AM/PM. Example: "07:30PM" gives 19:30.
-                DateTime Dt = DateTime.ParseExact(str, "hh:mmtt", CultureInfo.InvariantCulture);
-                dialTime = new TimeSpan(Dt.Hour, Dt.Minute, 0);
+                DateTime exactTime = DateTime.ParseExact(timerName, "hh:mmtt", CultureInfo.InvariantCulture);
+                dialTime = new TimeSpan(exactTime.Hour, exactTime.Minute, 0);
             }
             catch (FormatException)
             {

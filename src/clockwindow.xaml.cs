@@ -115,8 +115,8 @@ namespace AthanSip
             }
             else
             {
-                string monthName2 = LocalSettings.PredefinedTimersData.getMonthName(t.Month, false, false);
-                currentDate.Text = monthName2 + t.ToString(" yyyy", culture);
+                string monthName = LocalSettings.PredefinedTimersData.getMonthName(t.Month, false, false);
+                currentDate.Text = monthName + t.ToString(" yyyy", culture);
             }
             currentDay.Text = t.ToString("dddd", culture).ToUpper();
             currentDateNo.Text = t.ToString("dd", culture);
@@ -124,16 +124,16 @@ namespace AthanSip
             // The Hijri text is split at the first ". ". The part before it goes in the number
             // field and the rest goes in the name field. If there is no separator, the whole text
             // goes in the name field.
-            int num = todayToHijri.IndexOf(". ");
-            if (num == -1)
+            int sepIdx = todayToHijri.IndexOf(". ");
+            if (sepIdx == -1)
             {
                 currentDateIsl.Text = todayToHijri;
             }
             else
             {
-                currentDateIslNo.Text = todayToHijri.Substring(0, num);
+                currentDateIslNo.Text = todayToHijri.Substring(0, sepIdx);
                 currentDateIsl.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Globalization.CultureInfo.InstalledUICulture.IetfLanguageTag);
-                currentDateIsl.Text = todayToHijri.Substring(num + 2);
+                currentDateIsl.Text = todayToHijri.Substring(sepIdx + 2);
             }
             sliderCurrentDate.Text = t.ToString("dd/MM/yyyy", culture);
             sliderCurrentDateIsl.Text = App.Current.LSettings.PredefTimers.todayToHijri2(t);
@@ -819,16 +819,16 @@ namespace AthanSip
             if (App.Current.LSettings.Settings.IsAutoThemeEnabled)
             {
                 ObservableCollection<LocalSettings.PredefinedTimerItem> coll = App.Current.LSettings.PredefTimers.GetCollection();
-                TimeSpan dawnTimeSpan = coll[4].dt;
-                TimeSpan duhrTimeSpan = coll[1].dt;
-                // Night theme is chosen when the time is at or after coll[4] or at or before
-                // coll[1]. For example, with coll[4] at 19:00 and coll[1] at 05:00, both 21:00 and
+                TimeSpan maghribTimeSpan = coll[(int)LocalSettings.PredefinedTimersData.Timers.eMaghrib].dt;
+                TimeSpan sunriseTimeSpan = coll[(int)LocalSettings.PredefinedTimersData.Timers.eSunrise].dt;
+                // Night theme is chosen when the time is at or after Maghrib or at or before
+                // Sunrise. For example, with Maghrib at 19:00 and Sunrise at 05:00, both 21:00 and
                 // 04:30 are night and 12:00 is not. The collection must hold at least five items.
-                App.Current.ChangeTheme(((spanNow - dawnTimeSpan).TotalMinutes >= 0.0 || (duhrTimeSpan - spanNow).TotalMinutes >= 0.0));
+                App.Current.ChangeTheme((spanNow - maghribTimeSpan).TotalMinutes >= 0.0 || (sunriseTimeSpan - spanNow).TotalMinutes >= 0.0);
             }
             else
             {
-                App.Current.ChangeTheme((App.Current.LSettings.Settings.IsNightModeEnabled));
+                App.Current.ChangeTheme(App.Current.LSettings.Settings.IsNightModeEnabled);
             }
         }
 
@@ -1082,12 +1082,12 @@ namespace AthanSip
 
         private void sliderVolume_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
-            Slider tmp = sender as Slider;
+            Slider slider = sender as Slider;
             // Changes that arrive before m_AbtoPhone is assigned are ignored and not saved.
             if (m_AbtoPhone != null)
             {
-                m_AbtoPhone.SetPlayingFileContribution((int)tmp.Value);
-                App.Current.LSettings.Settings.playerVolume = (int)tmp.Value;
+                m_AbtoPhone.SetPlayingFileContribution((int)slider.Value);
+                App.Current.LSettings.Settings.playerVolume = (int)slider.Value;
             }
         }
 

@@ -23,7 +23,7 @@ namespace AthanSip
             if (t != null)
             {
                 textBoxGroupName.Text = t.Name;
-                comboGroupIsRandom.IsChecked = t.IsRandom;
+                cbGroupIsRandom.IsChecked = t.IsRandom;
             }
         }
 
@@ -51,7 +51,7 @@ namespace AthanSip
                 t.Name = saveOldName;
                 return;
             }
-            t.IsRandom = comboGroupIsRandom.IsChecked.Value;
+            t.IsRandom = cbGroupIsRandom.IsChecked.Value;
             // Only new groups are appended; edited ones are already in the collection.
             if (selItemIdx == -1) mVoiceGroups.GetCollection().Add(t);
 

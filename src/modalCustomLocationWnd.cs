@@ -28,14 +28,14 @@ namespace AthanSip
             // This string match only works when the text equals an item exactly. The loop below
             // also accepts values within 0.1, such as 5.50001 selecting "5.5".
             predefTimers_ManualTZCombo.SelectedValue = mPredefTimers.timezone.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            double tz, d;
+            double tz, diff;
             foreach (ComboBoxItem item in predefTimers_ManualTZCombo.Items)
             {
                 // The comma is replaced so that "3,5" and "3.5" parse the same under the invariant
                 // culture.
                 tz = double.Parse(((String)item.Content).Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
-                d = Math.Abs(tz - mPredefTimers.timezone);
-                if (d <= 0.1)
+                diff = Math.Abs(tz - mPredefTimers.timezone);
+                if (diff <= 0.1)
                 {
                     predefTimers_ManualTZCombo.SelectedItem = item;
                     break;
