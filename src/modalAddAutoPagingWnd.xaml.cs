@@ -42,15 +42,15 @@ namespace AthanSip
 
             // every is a weekday bitmask, Sat=1, Sun=2, Mon=4, Tue=8, Wed=16, Thu=32, Fri=64; 127
             // is all seven days, and 0 is also shown as every day.
-            radioDialEveryDay.IsChecked = ((t.every == 127) || (t.every == 0));
+            radioDialEveryDay.IsChecked = ((t.every == (int)LocalSettings.AutoPagingItem.Days.eEveryDay) || (t.every == 0));
             radioDialEvery.IsChecked = !(radioDialEveryDay.IsChecked);
-            cbSat.IsChecked = (t.every & 1) != 0;
-            cbSun.IsChecked = (t.every & 2) != 0;
-            cbMon.IsChecked = (t.every & 4) != 0;
-            cbTue.IsChecked = (t.every & 8) != 0;
-            cbWed.IsChecked = (t.every & 16) != 0;
-            cbThu.IsChecked = (t.every & 32) != 0;
-            cbFri.IsChecked = (t.every & 64) != 0;
+            cbSat.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eSat) != 0;
+            cbSun.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eSun) != 0;
+            cbMon.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eMon) != 0;
+            cbTue.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eTue) != 0;
+            cbWed.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eWed) != 0;
+            cbThu.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eThu) != 0;
+            cbFri.IsChecked = (t.every & (int)LocalSettings.AutoPagingItem.Days.eFri) != 0;
             txtPlayDelaySeconds.Text = t.playDelay.ToString();
             cbSkipMe.IsChecked = t.skipMe;
             destLocalSpeaker.IsChecked = t.noDial;
@@ -124,14 +124,14 @@ namespace AthanSip
         {
             // Every day gives 127; otherwise the checked day bits are summed, e.g. Mon+Wed+Fri
             // gives 4+16+64=84.
-            return ((radioDialEveryDay.IsChecked == true) ? 127 : 
-                       (((cbSat.IsChecked == true) ? 1 : 0) + 
-                        ((cbSun.IsChecked == true) ? 2 : 0) + 
-                        ((cbMon.IsChecked == true) ? 4 : 0) + 
-                        ((cbTue.IsChecked == true) ? 8 : 0) + 
-                        ((cbWed.IsChecked == true) ? 16 : 0) + 
-                        ((cbThu.IsChecked == true) ? 32 : 0) + 
-                        ((cbFri.IsChecked == true) ? 64 : 0)));
+            return ((radioDialEveryDay.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eEveryDay : 
+                       (((cbSat.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eSat : 0) + 
+                        ((cbSun.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eSun : 0) + 
+                        ((cbMon.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eMon : 0) + 
+                        ((cbTue.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eTue : 0) + 
+                        ((cbWed.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eWed : 0) + 
+                        ((cbThu.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eThu : 0) + 
+                        ((cbFri.IsChecked == true) ? (int)LocalSettings.AutoPagingItem.Days.eFri : 0)));
         }
 
         private void btnDial_ModalOK_Click(object sender, RoutedEventArgs e)
@@ -222,8 +222,8 @@ namespace AthanSip
                 // Only the hour and minute of tm are used; the date serves just to format a time
                 // of day.
                 DateTime dtm = new DateTime(2017, 1, 1, tm.Hours, tm.Minutes, 0);
-                string settM = App.Current.LSettings.Settings.FormatTime(dtm);
-                dialErrMsg.Text = string.Format("Line not available up to {0}, used by auto paging #{1}", settM, intersected);
+                string busyUntil = App.Current.LSettings.Settings.FormatTime(dtm);
+                dialErrMsg.Text = string.Format("Line not available up to {0}, used by auto paging #{1}", busyUntil, intersected);
                 return;
             }
             if (selItemIdx == -1)
@@ -242,8 +242,8 @@ namespace AthanSip
 
         private void destLocalSpeaker_Click(object sender, RoutedEventArgs e)
         {
-            dialLocalSpeakerTextBox.Visibility = (destLocalSpeaker.IsChecked.Value != false) ? Visibility.Visible : Visibility.Hidden;
-            dialDestNumberTextBox.Visibility = (destLocalSpeaker.IsChecked.Value != false) ? Visibility.Hidden : Visibility.Visible;
+            dialLocalSpeakerTextBox.Visibility = destLocalSpeaker.IsChecked.Value ? Visibility.Visible : Visibility.Hidden;
+            dialDestNumberTextBox.Visibility = destLocalSpeaker.IsChecked.Value ? Visibility.Hidden : Visibility.Visible;
         }
     }
 }
