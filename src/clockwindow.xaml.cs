@@ -171,7 +171,7 @@ namespace AthanSip
                 dayNow = (DayOfWeek)(((int)dayNow + 1) % 7);
                 next = App.Current.LSettings.AutoPagings.FindNextTimer(spanNow, dayNow); //  find next day         
             }
-            double tmpMinutes;
+            int tmpMinutes;
             int tmpHour;
             int tmpMinute;
             if (next != null)
@@ -192,8 +192,8 @@ namespace AthanSip
                 // For example, 125.4 minutes left becomes 126, which is shown as 2 hours and 6
                 // minutes.
                 tmpMinutes = (int)tmpTimeLeft.TotalMinutes + 1;
-                tmpHour = (int)tmpMinutes / 60;
-                tmpMinute = (int)tmpMinutes - tmpHour * 60;
+                tmpHour = tmpMinutes / 60;
+                tmpMinute = tmpMinutes - tmpHour * 60;
                 mainClock.centerEllipseTooltipNextN.Text = String.Format("Time left to '{0}'", next.timer);
                 mainClock.centerEllipseTooltipNextT.Text = String.Format("{0} hours and {1} minutes", tmpHour, tmpMinute);
             }
@@ -219,7 +219,7 @@ namespace AthanSip
             bool? dialogResult = m_SettingsWnd.ShowDialog();
             // A closed or cancelled dialog applies nothing. Only a true result saves and reapplies
             // the settings.
-            if (dialogResult == null ? true : !dialogResult.Value)
+            if (dialogResult != true)
             {
                 m_SettingsWnd = null;
                 return; // no settings to apply
@@ -474,7 +474,7 @@ namespace AthanSip
             }
             else
             {
-                t = ((LocalSettings.DialContextItem)sender);
+                t = (LocalSettings.DialContextItem)sender;
             }
             t.filetoPlay = t.getNextFileToPlay();
             // Here a non-zero result from PlayFileLine counts as playback started. Zero cancels
@@ -881,7 +881,7 @@ namespace AthanSip
             bool? dlgResult = openFileDlg.ShowDialog();
             // A cancelled or closed dialog returns an empty string, which callers treat as no
             // file.
-            if (dlgResult == null ? true : !dlgResult.Value)
+            if (dlgResult != true)
             {
                 return "";
             }
@@ -948,7 +948,6 @@ namespace AthanSip
             }
 
             prepareManualCall(phoneNumberBox.Text, tmpPlayFileStr, LocalSettings.VoiceMsgPlayLine);
-            return;
         }
 
         /// <summary>
@@ -1031,7 +1030,7 @@ namespace AthanSip
             }
             catch (Exception err)
             {
-                displayNotifyMsg(err.Message.ToString());
+                displayNotifyMsg(err.Message);
                 t.stateStr = "Error";
                 t.toltipStr = err.ToString();
                 t.connId = 0;
@@ -1042,8 +1041,7 @@ namespace AthanSip
         {
             try
             {
-                Object contextItem = ((System.Windows.Controls.Border)sender).Tag;
-                LocalSettings.DialContextItem t = (LocalSettings.DialContextItem)contextItem;
+                LocalSettings.DialContextItem t = (LocalSettings.DialContextItem)((System.Windows.Controls.Border)sender).Tag;
                 // A lineId or connId of 0 means that there is no playback or call to stop.
                 if (t.lineId != 0)
                 {
@@ -1069,7 +1067,7 @@ namespace AthanSip
             }
             catch (Exception err)
             {
-                displayNotifyMsg(err.Message.ToString());
+                displayNotifyMsg(err.Message);
             }
         }
 

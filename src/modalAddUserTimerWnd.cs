@@ -119,7 +119,7 @@ namespace AthanSip
 
         private void btnUserTimer_ModalOK_Click(object sender, RoutedEventArgs e)
         {
-            int selItemIdx = (int)(modalAddUserTimer.Tag);
+            int selItemIdx = (int)modalAddUserTimer.Tag;
             if (selItemIdx >= mUserTimers.GetCollection().Count)
             {
                 // Idx is outside user timers collection, so set it to "-1" so new entry is created.
